@@ -254,7 +254,7 @@ namespace CCServerProxies.Desktop
 			}
 		}
 
-		public XmlNode Search(CCServerProxies.Security.SecurityContext secCtxt, string libName, ContentQuery query, bool recurse)
+		public XmlNode Search(CCServerProxies.Security.SecurityContext secCtxt, string libName, CCServerProxies.Content.ContentQuery query, bool recurse)
 		{
 			using (SystemPrincipal.Assign(SystemPrincipal.CurrentPrincipal.Token, libName))
 			{
