@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using CCServerProxies.Desktop;
 using CCServerProxies.Security;
 using Xunit;
@@ -30,6 +31,26 @@ namespace CCServerProxies.Desktop.Tests
         protected KnowledgeLibrary.KnowledgeLibrary AddLibrary(string name)
         {
             return Libraries.AddKnowledgeLibrary(Ctx, name, Guid.NewGuid(), "DC");
+        }
+
+        protected static CCServerProxies.Content.FamilyAspect Aspect(string name, string index = "0", string format = "text")
+        {
+            return new CCServerProxies.Content.FamilyAspect { AspectName = name, Index = index, Format = format };
+        }
+
+        protected static byte[] Text(string text)
+        {
+            return System.Text.Encoding.UTF8.GetBytes(text);
+        }
+
+        /// <summary>
+        /// Adds a family with text aspects of index 0, given as name and text in turn.
+        /// </summary>
+        protected CCServerProxies.Content.Family AddFamily(string library, Guid moniker, params string[] aspects)
+        {
+            var names = Enumerable.Range(0, aspects.Length / 2).Select(i => Aspect(aspects[2 * i])).ToArray();
+            var blobs = Enumerable.Range(0, aspects.Length / 2).Select(i => Text(aspects[2 * i + 1])).ToArray();
+            return Content.AddFamily(Ctx, library, "en", moniker, 0, Guid.Empty, Guid.Empty, false, names, blobs);
         }
 
         public void Dispose()

@@ -46,14 +46,14 @@ namespace CCServerProxies.Desktop.Tests
         public void LibraryUpkeep()
         {
             var a = AddLibrary("A");
-            Content.AddFamily(Ctx, "A", "en", Guid.NewGuid(), 0, Guid.Empty, Guid.Empty, false,
-                new[] { new CCServerProxies.Content.FamilyAspect { AspectName = "Blob", Index = "0", Format = "bin" } }, new[] { new byte[300] });
-
-            Libraries.AnalyzeDatabase(Ctx, "A");
-            Assert.Equal(300, Libraries.FindKnowledgeLibrariesByIds(Ctx, new[] { a.Id })[0].DbSize);
+            Guid family = Guid.NewGuid();
+            Content.AddFamily(Ctx, "A", "en", family, 0, Guid.Empty, Guid.Empty, false, new[] { Aspect("Blob", "0", "bin") }, new[] { new byte[300] });
             Libraries.VacuumDatabase(Ctx, "A");
-            Libraries.MigrateKnowledgeLibrary(Ctx, "A");
             Assert.Equal(300, Libraries.FindKnowledgeLibrariesByIds(Ctx, new[] { a.Id })[0].DbSize);
+            Content.AddFamilyAspect(Ctx, "A", family, Guid.NewGuid(), "Blob", "1", "bin", new byte[100]);
+            Libraries.AnalyzeDatabase(Ctx, "A");
+            Libraries.MigrateKnowledgeLibrary(Ctx, "A");
+            Assert.Equal(400, Libraries.FindKnowledgeLibrariesByIds(Ctx, new[] { a.Id })[0].DbSize);
 
             Assert.Throws<ArgumentException>(() => Libraries.AnalyzeDatabase(Ctx, "None"));
             Assert.Throws<ArgumentException>(() => Libraries.VacuumDatabase(Ctx, "None"));
