@@ -56,17 +56,17 @@ namespace Connectivity.Core.Services
 
         public ArrayList FindKnowledgeLibraries(Guid[] libraryGuids)
         {
-            return Find(libraryGuids.Cast<object>(), (l, guid) => l.LibraryGuid == (Guid)guid);
+            return Find(libraryGuids, (l, guid) => l.LibraryGuid == guid);
         }
 
         public ArrayList FindKnowledgeLibrariesByIds(long[] ids)
         {
-            return Find(ids.Cast<object>(), (l, id) => l.Id == (long)id);
+            return Find(ids, (l, id) => l.Id == id);
         }
 
         public ArrayList FindKnowledgeLibrariesByNames(string[] names)
         {
-            return Find(names, (l, name) => l.DatabaseName == (string)name);
+            return Find(names, (l, name) => l.DatabaseName == name);
         }
 
         public ArrayList GetAllKnowledgeLibraries()
@@ -101,10 +101,10 @@ namespace Connectivity.Core.Services
         /// The libraries that match the keys, in the order of the keys; a key that matches none
         /// adds nothing.
         /// </summary>
-        private static ArrayList Find(System.Collections.Generic.IEnumerable<object> keys, Func<Connectivity.Core.Objects.KnowledgeLibrary, object, bool> matches)
+        private static ArrayList Find<T>(T[] keys, Func<Connectivity.Core.Objects.KnowledgeLibrary, T, bool> matches)
         {
             var all = LibraryStore.AtLocation().Select(l => l.Library).ToList();
-            return new ArrayList(keys.SelectMany(key => all.Where(l => matches(l, key)).Take(1)).ToList());
+            return new ArrayList(keys.Select(key => all.Find(l => matches(l, key))).Where(l => l != null).ToList());
         }
 
         /// <summary>
