@@ -89,7 +89,7 @@ namespace Connectivity.Content.Services
             CategoryList owner = domain.Roots;
             if (parentCatName != Guid.Empty)
             {
-                Category parent = LibraryStore.Required(FindCategory(domainName, parentCatName.ToString()), "Category " + parentCatName).Category;
+                Category parent = RequiredCategory(domainName, parentCatName.ToString()).Category;
                 if (parent.Subcategories == null)
                     parent.Subcategories = new CategoryList();
                 owner = parent.Subcategories;
@@ -144,7 +144,7 @@ namespace Connectivity.Content.Services
         /// </summary>
         public void UpdateCategory(string domainName, Guid internalName, LocalizedNameDictionary displayNames, string icon, StringDictionary attributes)
         {
-            Category c = LibraryStore.Required(FindCategory(domainName, internalName.ToString()), "Category " + internalName).Category;
+            Category c = RequiredCategory(domainName, internalName.ToString()).Category;
             c.DisplayNames = displayNames;
             c.Attributes = attributes;
             c.Icon = string.IsNullOrEmpty(icon) ? null : new System.Drawing.Icon(new MemoryStream(Convert.FromBase64String(icon)));
@@ -154,7 +154,7 @@ namespace Connectivity.Content.Services
 
         public void DeleteCategory(string domainName, string categoryName)
         {
-            Node node = LibraryStore.Required(FindCategory(domainName, categoryName), "Category " + categoryName);
+            Node node = RequiredCategory(domainName, categoryName);
             node.Owner.Remove(node.Category);
         }
 
@@ -182,15 +182,16 @@ namespace Connectivity.Content.Services
 
         public void AddCategoryParameter(string domainName, Guid internalName, CategoryParameter param)
         {
-            Category c = LibraryStore.Required(FindCategory(domainName, internalName.ToString()), "Category " + internalName).Category;
+            Category c = RequiredCategory(domainName, internalName.ToString()).Category;
             c.ParametersArray = (c.ParametersArray ?? new CategoryParameter[0]).Concat(new[] { param }).ToArray();
         }
 
         public void DeleteCategoryParameter(string domainName, Guid internalName, Guid paramInternalName)
         {
-            Category c = LibraryStore.Required(FindCategory(domainName, internalName.ToString()), "Category " + internalName).Category;
-            CategoryParameter[] kept = (c.ParametersArray ?? new CategoryParameter[0]).Where(p => !Same(p.InternalName, paramInternalName.ToString())).ToArray();
-            if (c.ParametersArray == null || kept.Length == c.ParametersArray.Length)
+            Category c = RequiredCategory(domainName, internalName.ToString()).Category;
+            CategoryParameter[] all = c.ParametersArray ?? new CategoryParameter[0];
+            CategoryParameter[] kept = all.Where(p => !Same(p.InternalName, paramInternalName.ToString())).ToArray();
+            if (kept.Length == all.Length)
                 throw new ArgumentException("Category parameter " + paramInternalName + " is not there.");
             c.ParametersArray = kept;
         }
@@ -606,6 +607,11 @@ namespace Connectivity.Content.Services
         private static Node FindCategory(string domainName, string internalName)
         {
             return AllCategories().FirstOrDefault(n => (domainName == null || n.Domain.Domain.Name == domainName) && Same(n.Category.InternalName, internalName));
+        }
+
+        private static Node RequiredCategory(string domainName, string internalName)
+        {
+            return LibraryStore.Required(FindCategory(domainName, internalName), "Category " + internalName);
         }
 
         /// <summary>
