@@ -409,10 +409,9 @@ namespace CCServerProxies.Desktop
 				}
 				catch (Exception)
 				{
-					// Every exception from the service or the conversion is caught here and turned
-					// into a null result. Callers have to check for null separately from an empty
-					// array, and the original error is not passed on.
-					return (null);
+					// An exception from the service or the conversion is passed on to the caller
+					// unchanged, so a failure is never read as an empty set of links.
+					throw;
 				}
 
 			}

@@ -978,14 +978,14 @@ namespace CCServerProxies.Desktop
             if (iconData == null || iconData.Length == 0)
                 return null;
 
-            using (System.IO.MemoryStream ms = new System.IO.MemoryStream(Convert.FromBase64String(iconData)))
-            {
-                // Bitmap is built straight from the decoded bytes, so any format System.Drawing
-                // can read is accepted, not only the JPEG that GetBitmapAsString writes. Invalid
-                // Base64 throws FormatException from Convert.FromBase64String before any image is
-                // made.
-                return new System.Drawing.Bitmap(ms);
-            }
+            // The stream is not disposed here: a Bitmap reads from its stream for as long as it
+            // lives, and a MemoryStream holds nothing that the collector does not free with it.
+            System.IO.MemoryStream ms = new System.IO.MemoryStream(Convert.FromBase64String(iconData));
+            // Bitmap is built straight from the decoded bytes, so any format System.Drawing
+            // can read is accepted, not only the JPEG that GetBitmapAsString writes. Invalid
+            // Base64 throws FormatException from Convert.FromBase64String before any image is
+            // made.
+            return new System.Drawing.Bitmap(ms);
         }
 
         public static string GetIconAsString(System.Drawing.Icon icon)

@@ -44,15 +44,17 @@ namespace CCServerProxies.Desktop
             get
             {
                 // Lazy creation without a lock: two threads racing here may each build a
-                // partition, but both copies hold the same values.
+                // partition, but both copies hold the same values, and the field is set only
+                // once its partition is filled in.
                 if (m_dummyPartition == null)
                 {
-                    m_dummyPartition = new LibraryPartition();
-                    m_dummyPartition.DispName = "Autodesk Desktop Content";
+                    LibraryPartition partition = new LibraryPartition();
+                    partition.DispName = "Autodesk Desktop Content";
                     // "DC" is the only partition ID this provider reports, and
                     // GetAllLibraryPartitions always returns exactly this one.
-                    m_dummyPartition.Id = "DC";
-                    m_dummyPartition.UpdateAssocArray = null;
+                    partition.Id = "DC";
+                    partition.UpdateAssocArray = null;
+                    m_dummyPartition = partition;
                 }
 
                 return m_dummyPartition;
