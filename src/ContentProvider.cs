@@ -268,7 +268,6 @@ namespace CCServerProxies.Desktop
 		{
 			using (SystemPrincipal.Assign(SystemPrincipal.CurrentPrincipal.Token, libName))
 			{
-				LocalizedNameDictionary names = new LocalizedNameDictionary();
 				// Display names and attributes are converted inline and passed straight to the
 				// service.
 				Service.UpdateCategory(strDomain, internalName, Conversion.ClientToServer(displayNames), icon, Conversion.ClientToServer(attributes));
@@ -400,20 +399,9 @@ namespace CCServerProxies.Desktop
 		{
 			using (SystemPrincipal.Assign(SystemPrincipal.CurrentPrincipal.Token, libName))
 			{
-				try
-				{
-					ArrayList scol = Service.GetDerivedFamilyLinksByFamilyMonikers(monikerArray);
-					CCServerProxies.Content.DerivedFamilyLink[] dfls = Conversion.ServerToClient_DerivedFamilyLink(scol);
-					return (dfls);
-
-				}
-				catch (Exception)
-				{
-					// An exception from the service or the conversion is passed on to the caller
-					// unchanged, so a failure is never read as an empty set of links.
-					throw;
-				}
-
+				ArrayList scol = Service.GetDerivedFamilyLinksByFamilyMonikers(monikerArray);
+				CCServerProxies.Content.DerivedFamilyLink[] dfls = Conversion.ServerToClient_DerivedFamilyLink(scol);
+				return (dfls);
 			}
 		}
 
