@@ -283,7 +283,7 @@ namespace CCServerProxies.Desktop
             result.IsDomainCategory = obj.IsDomain;
             // LastModDateSpecified decides whether the date counts. An unspecified date becomes
             // DateTime.MinValue, which ServerToClient(Category) reads back as "not specified".
-            if (obj.LastModDateSpecified == true)
+            if (obj.LastModDateSpecified)
                 result.LastModified = obj.LastModDate;
             else
                 result.LastModified = DateTime.MinValue;
@@ -541,7 +541,7 @@ namespace CCServerProxies.Desktop
             result.LastModDate = obj.LastModified;
             // DateTime.MinValue is the "no date" marker. It is sent with LastModDateSpecified
             // false, while LastModDate still holds MinValue.
-            result.LastModDateSpecified = obj.LastModified == DateTime.MinValue ? false : true;
+            result.LastModDateSpecified = obj.LastModified != DateTime.MinValue;
             result.Revision = obj.Revision;
             result.Subcategories = Conversion.ServerToClient(obj.Subcategories);
 
@@ -743,10 +743,10 @@ namespace CCServerProxies.Desktop
             TOCCategory result = new TOCCategory();
             result.DisplayName = obj.DisplayName;
             result.Families = Conversion.ServerToClient_TOCFamilyRef(obj.Families);
-            // Hidden is tested as an object for null, and the Specified flag only goes true when
+            // Hidden is tested for null, and the Specified flag only goes true when
             // the server gave a value. When it is absent, Hidden keeps its default.
-            result.HiddenSpecified = ((object)obj.Hidden == null) ? false : true;
-            if ((object)obj.Hidden != null)
+            result.HiddenSpecified = obj.Hidden != null;
+            if (obj.Hidden != null)
                 result.Hidden = (bool)obj.Hidden;
             result.InternalName = obj.CategoryId;
             result.Library = obj.LibraryId;
@@ -818,8 +818,8 @@ namespace CCServerProxies.Desktop
             result.DisplayName = obj.DisplayName;
             // A missing HealthStatus is sent as 0 with HealthStatusSpecified false. The client
             // needs the flag to tell that apart from a real status of 0.
-            result.HealthStatusSpecified = ((object)obj.HealthStatus == null) ? false : true;
-            result.HealthStatus = ((object)obj.HealthStatus != null) ? (int)obj.HealthStatus : 0;
+            result.HealthStatusSpecified = obj.HealthStatus != null;
+            result.HealthStatus = (obj.HealthStatus != null) ? (int)obj.HealthStatus : 0;
             result.InternalName = obj.FamilyId;
             // Uses the same "u" format as TOC category VersionTime.
             result.LastModifiedTime = obj.LastModified.ToString("u");
