@@ -598,7 +598,7 @@ namespace CCServerProxies.Desktop
 		}
 		#endregion
 
-		#region zzz
+		#region Categories by family
 		public Guid[] GetCategoriesByFamily(CCServerProxies.Security.SecurityContext secCtxt, string libName, Guid famId)
 		{
 			using (SystemPrincipal.Assign(SystemPrincipal.CurrentPrincipal.Token, libName))

@@ -33,17 +33,17 @@ namespace CCServerProxies.Desktop
             if (libPart == null)
                 return null;
 
-            CCServerProxies.KnowledgeLibrary.LibraryPartition cLib = new CCServerProxies.KnowledgeLibrary.LibraryPartition();
-            cLib.DispName = libPart.DispName;
-            cLib.Id = libPart.Id;
+            CCServerProxies.KnowledgeLibrary.LibraryPartition cLibPart = new CCServerProxies.KnowledgeLibrary.LibraryPartition();
+            cLibPart.DispName = libPart.DispName;
+            cLibPart.Id = libPart.Id;
             // A missing or empty association list becomes null, not an empty array.
             // ToArray(typeof(String)) throws InvalidCastException if any entry is not a string.
             if (libPart.UpdateAssociations != null && libPart.UpdateAssociations.Count > 0)
-                cLib.UpdateAssocArray = (String[])libPart.UpdateAssociations.ToArray(typeof(String));
+                cLibPart.UpdateAssocArray = (String[])libPart.UpdateAssociations.ToArray(typeof(String));
             else
-                cLib.UpdateAssocArray = null;
+                cLibPart.UpdateAssocArray = null;
 
-            return cLib;
+            return cLibPart;
         }
 
         public static CCServerProxies.KnowledgeLibrary.KnowledgeLibrary[] ServerToClient_KnowledgeLibrary(System.Collections.ArrayList libs)
@@ -53,14 +53,14 @@ namespace CCServerProxies.Desktop
             if (libs == null || libs.Count == 0)
                 return null;
 
-            CCServerProxies.KnowledgeLibrary.KnowledgeLibrary[] cLib = new CCServerProxies.KnowledgeLibrary.KnowledgeLibrary[libs.Count];
+            CCServerProxies.KnowledgeLibrary.KnowledgeLibrary[] cLibs = new CCServerProxies.KnowledgeLibrary.KnowledgeLibrary[libs.Count];
 
             int i = 0;
             // The foreach cast throws InvalidCastException if the list holds any other type. A
             // null entry becomes a null array slot.
             foreach (Connectivity.Core.Objects.KnowledgeLibrary lib in libs)
-                cLib[i++] = ServerToClient(lib);
-            return cLib;
+                cLibs[i++] = ServerToClient(lib);
+            return cLibs;
         }
 
         public static CCServerProxies.KnowledgeLibrary.LibraryPartition[] ServerToClient_LibraryPartition(System.Collections.ArrayList libParts)
